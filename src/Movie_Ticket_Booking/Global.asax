@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="Movie_Ticket_Booking.WebApiApplication" Language="C#" %>
