@@ -40,8 +40,6 @@ namespace StandaloneBot.Utilities
                 }
 
                 output = JsonConvert.SerializeObject(readStatus, Newtonsoft.Json.Formatting.None);
-                HttpContext.Current.Response.Write(output);
-                HttpContext.Current.Response.End();
 
                 File.WriteAllText("C:\\DeliveryUnitStatus.json",output);
             }
@@ -77,8 +75,6 @@ namespace StandaloneBot.Utilities
                 }
 
                 output = JsonConvert.SerializeObject(dispatchReceived, Newtonsoft.Json.Formatting.None);
-                HttpContext.Current.Response.Write(dispatchReceived);
-                HttpContext.Current.Response.End();
             }
             return dispatchReceived;
         }
@@ -118,10 +114,7 @@ namespace StandaloneBot.Utilities
                 foreach (string id in productionOrderIds ?? new List<string>())
                 {
                     string output = JsonConvert.SerializeObject(id, Newtonsoft.Json.Formatting.None);
-                    HttpContext.Current.Response.Write(id);
-                    HttpContext.Current.Response.Write(Environment.NewLine);
                 }
-                HttpContext.Current.Response.End();
             }
             return productionOrderIds;
         }
@@ -166,10 +159,7 @@ namespace StandaloneBot.Utilities
                 foreach (string id in stationNames ?? new List<string>())
                 {
                     string output = JsonConvert.SerializeObject(id, Newtonsoft.Json.Formatting.None);
-                    HttpContext.Current.Response.Write(id);
-                    HttpContext.Current.Response.Write(Environment.NewLine);
                 }
-                HttpContext.Current.Response.End();
             }
             return stationNames;
         }

@@ -11,7 +11,7 @@ using System.Web;
 
 namespace StandaloneBot.Dialogs
 {
-    [LuisModel("YOUR_LUIS_MODEL_ID", "YOUR_LUIS_SUBSCRIPTION_KEY")]
+    [LuisModel(Constants.LUIS_APP_ID, Constants.LUIS_SUBSCRIPTION_KEY)]
     [Serializable]
     public class DRARIRALuisDialog : LuisDialog<object>
     {
@@ -81,7 +81,7 @@ namespace StandaloneBot.Dialogs
         {
             if (Convert.ToBoolean(ConfigurationManager.AppSettings["StandaloneAPI"]))
             {
-                string DeliveryUnit = string.Empty;
+                string DeliveryUnit = luisResult.TryFindEntity("DeliveryUnit", out EntityRecommendation apiEntity) ? apiEntity.Entity : string.Empty;
 
                 try
                 {
@@ -133,7 +133,7 @@ namespace StandaloneBot.Dialogs
         {
             if (Convert.ToBoolean(ConfigurationManager.AppSettings["StandaloneAPI"]))
             {
-                string DeliveryUnit = string.Empty;
+                string DeliveryUnit = luisResult.TryFindEntity("DeliveryUnit", out EntityRecommendation apiEntity) ? apiEntity.Entity : string.Empty;
 
                 try
                 {
@@ -183,7 +183,7 @@ namespace StandaloneBot.Dialogs
         {
             if (Convert.ToBoolean(ConfigurationManager.AppSettings["StandaloneAPI"]))
             {
-                string DeliveryUnit = string.Empty;
+                string DeliveryUnit = luisResult.TryFindEntity("DispatchSignal", out EntityRecommendation apiEntity) ? apiEntity.Entity : string.Empty;
 
                 try
                 {
@@ -236,7 +236,7 @@ namespace StandaloneBot.Dialogs
         {
             if (Convert.ToBoolean(ConfigurationManager.AppSettings["StandaloneAPI"]))
             {
-                string externalProducer = string.Empty;
+                string externalProducer = luisResult.TryFindEntity("ExternalProducer", out EntityRecommendation apiEntity) ? apiEntity.Entity : string.Empty;
 
                 try
                 {
