@@ -52,23 +52,13 @@ def load(*scripts):
 
 def sp_executesql(data, pos):
     """The statement and the named parameters of an RPC call (all NVARCHAR), read from pos."""
-    pos += 4 if struct.unpack_from("<H", data, pos)[0] == 0xFFFF else 2 + 2 * data[pos]  # ProcID, or name
-    pos += 2  # option flags
+    pos += 6  # 0xFFFF, ProcID 10 (sp_executesql), option flags
     values = []
     while pos < len(data):
         name = data[pos + 1:pos + 1 + 2 * data[pos]].decode("utf-16-le")
-        pos += 1 + 2 * data[pos] + 1 + 1  # name, status flags, type NVARCHAR
-        max_length = struct.unpack_from("<H", data, pos)[0]
-        pos += 2 + len(COLLATION)
-        if max_length == 0xFFFF:  # nvarchar(max): chunks after the total length
-            value, pos = b"", pos + 8
-            while struct.unpack_from("<I", data, pos)[0]:
-                length = struct.unpack_from("<I", data, pos)[0]
-                value, pos = value + data[pos + 4:pos + 4 + length], pos + 4 + length
-            pos += 4
-        else:
-            length = struct.unpack_from("<H", data, pos)[0]
-            value, pos = (None, pos + 2) if length == 0xFFFF else (data[pos + 2:pos + 2 + length], pos + 2 + length)
+        pos += 1 + 2 * data[pos] + 1 + 1 + 2 + len(COLLATION)  # name, status flags, type NVARCHAR, max length, collation
+        length = struct.unpack_from("<H", data, pos)[0]
+        value, pos = (None, pos + 2) if length == 0xFFFF else (data[pos + 2:pos + 2 + length], pos + 2 + length)
         values.append((name.lstrip("@"), value if value is None else value.decode("utf-16-le")))
     return values[0][1], dict(values[2:])
 
