@@ -13,6 +13,8 @@ import urllib.request
 import uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 
+from jsonhttp import send_json
+
 
 class Channel:
     """One conversation of a user with the bot at url; the bot's replies arrive at this channel's serviceUrl."""
@@ -26,12 +28,7 @@ class Channel:
         class Service(BaseHTTPRequestHandler):
             def do_POST(self):  # /v3/conversations/{id}/activities/{replyToId}
                 replies.append(json.loads(self.rfile.read(int(self.headers["Content-Length"]))))
-                body = json.dumps({"id": uuid.uuid4().hex}).encode()
-                self.send_response(200)
-                self.send_header("Content-Type", "application/json")
-                self.send_header("Content-Length", str(len(body)))
-                self.end_headers()
-                self.wfile.write(body)
+                send_json(self, {"id": uuid.uuid4().hex})
 
             def log_message(self, *args):
                 pass

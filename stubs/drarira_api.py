@@ -4,11 +4,11 @@ Answers GET /api/DrariraChatBot/{id} with the planning status of delivery unit {
 read from the same scripts as the SQL Server stand-in; 404 for an unknown id.
 Usage: python3 drarira_api.py PORT SCRIPT.sql...
 """
-import json
 import sys
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import unquote
 
+from jsonhttp import send_json
 from sqlserver import load
 
 
@@ -18,12 +18,7 @@ class DrariraApi(BaseHTTPRequestHandler):
         row = DB.execute("select state from [Execution].[DeliveryUnitStatus] where DeliveryUnitId = ?", (unquote(id),)).fetchone()
         if prefix.lower() != "/api/drarirachatbot" or row is None:
             return self.send_error(404)
-        body = json.dumps(row[0]).encode()
-        self.send_response(200)
-        self.send_header("Content-Type", "application/json")
-        self.send_header("Content-Length", str(len(body)))
-        self.end_headers()
-        self.wfile.write(body)
+        send_json(self, row[0])
 
 
 if __name__ == "__main__":

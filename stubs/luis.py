@@ -11,6 +11,8 @@ import sys
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import parse_qs, urlsplit
 
+from jsonhttp import send_json
+
 
 def understand(model, query):
     words = re.findall(r"\w+", query.lower())
@@ -27,12 +29,7 @@ class Luis(BaseHTTPRequestHandler):
         url = urlsplit(self.path)
         if url.path != "/luis/v2.0/apps/" + MODEL["appId"]:
             return self.send_error(404)
-        body = json.dumps(understand(MODEL, parse_qs(url.query).get("q", [""])[0])).encode()
-        self.send_response(200)
-        self.send_header("Content-Type", "application/json")
-        self.send_header("Content-Length", str(len(body)))
-        self.end_headers()
-        self.wfile.write(body)
+        send_json(self, understand(MODEL, parse_qs(url.query).get("q", [""])[0]))
 
 
 if __name__ == "__main__":
