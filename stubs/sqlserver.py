@@ -65,8 +65,6 @@ def sp_executesql(data, pos):
 
 def results(cursor):
     rows = cursor.fetchall()
-    if not cursor.description:
-        return done(0x10, 0xC1, max(cursor.rowcount, 0))
     names = [description[0] for description in cursor.description]
     reply = b"\x81" + struct.pack("<H", len(names))  # COLMETADATA
     for name in names:
