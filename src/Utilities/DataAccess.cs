@@ -41,7 +41,7 @@ namespace StandaloneBot.Utilities
 
                 output = JsonConvert.SerializeObject(readStatus, Newtonsoft.Json.Formatting.None);
 
-                File.WriteAllText("C:\\DeliveryUnitStatus.json",output);
+                File.WriteAllText(Path.Combine(Path.GetTempPath(), "DeliveryUnitStatus.json"),output);
             }
             return output;
         }

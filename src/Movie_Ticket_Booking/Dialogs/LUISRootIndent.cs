@@ -23,6 +23,7 @@ namespace Movie_Ticket_Booking.Dialogs
         public async Task NoMessage(IDialogContext context, LuisResult result)
         {
             await context.PostAsync("I'm sorry, I don't understand! Sometimes I have an easier time with a few simple keywords.");
+            context.Wait(MessageReceived);
         }
 
         /// <summary>
@@ -44,6 +45,7 @@ namespace Movie_Ticket_Booking.Dialogs
             {
                 await context.PostAsync("Hello, Good evening. You are looking active today.");
             }
+            context.Wait(MessageReceived);
         }
 
         [LuisIntent("aboutme")]
@@ -56,6 +58,7 @@ namespace Movie_Ticket_Booking.Dialogs
             reply.Text = $"I am a ChatBot 1.0. I can help you to book movie tickets";
             reply.Attachments.Add(image);
             await context.PostAsync(reply);
+            context.Wait(MessageReceived);
         }
 
         [LuisIntent("MovieTickets.Book")]
@@ -97,6 +100,7 @@ namespace Movie_Ticket_Booking.Dialogs
             {
                 await context.PostAsync("Ok");
             }
+            context.Wait(MessageReceived);
         }
 
         public async Task AfterTicketCountAsync(IDialogContext context, IAwaitable<bool> argument)
