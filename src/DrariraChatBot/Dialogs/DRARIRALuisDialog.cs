@@ -39,8 +39,7 @@ namespace StandaloneBot.Dialogs
         [LuisIntent("Greet.Welcome")]
         public async Task GreetWelcome(IDialogContext context, LuisResult luisResult)
         {
-            DateTime msgReceivedDate = _msgReceivedDate;
-            string timeZone = msgReceivedDate.ToString("tt");
+            string timeZone = _msgReceivedDate.ToString("tt");
             switch (timeZone)
             {
                 case "AM":
@@ -67,8 +66,7 @@ namespace StandaloneBot.Dialogs
         [LuisIntent("Greet.Farewell")]
         public async Task GreetFarewell(IDialogContext context, LuisResult luisResult)
         {
-            DateTime msgReceivedDate = _msgReceivedDate;
-            string message = msgReceivedDate.ToString("tt") == "AM" ? $"Good bye, {_userName}.. Have a nice day.. :)" : $"b'bye {_userName}, Take care..";
+            string message = _msgReceivedDate.ToString("tt") == "AM" ? $"Good bye, {_userName}.. Have a nice day.. :)" : $"b'bye {_userName}, Take care..";
 
             await context.PostAsync(message);
             context.Wait(MessageReceived);
