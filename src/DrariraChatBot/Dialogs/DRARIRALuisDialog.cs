@@ -39,27 +39,27 @@ namespace StandaloneBot.Dialogs
         [LuisIntent("Greet.Welcome")]
         public async Task GreetWelcome(IDialogContext context, LuisResult luisResult)
         {
-            string timeZone = _msgReceivedDate.ToString("tt");
-            switch (timeZone)
+            string message = _msgReceivedDate.ToString("tt");
+            switch (message)
             {
                 case "AM":
                     {
-                        timeZone = $"Good morning, {_userName}.. :)";
+                        message = $"Good morning, {_userName}.. :)";
                         break;
                     }
                 case "PM":
                     {
-                        timeZone = $"Good Evening, {_userName}.. :)";
+                        message = $"Good Evening, {_userName}.. :)";
                         break;
                     }
                 default:
                     {
-                        timeZone = $"Hey {_userName}.. :)";
+                        message = $"Hey {_userName}.. :)";
                         break;
                     }
             }
 
-            await context.PostAsync(timeZone);
+            await context.PostAsync(message);
             context.Wait(MessageReceived);
         }
 
@@ -181,20 +181,20 @@ namespace StandaloneBot.Dialogs
         {
             if (Convert.ToBoolean(ConfigurationManager.AppSettings["StandaloneAPI"]))
             {
-                string DeliveryUnit = luisResult.TryFindEntity("DispatchSignal", out EntityRecommendation apiEntity) ? apiEntity.Entity : string.Empty;
+                string productionOrderId = luisResult.TryFindEntity("DispatchSignal", out EntityRecommendation apiEntity) ? apiEntity.Entity : string.Empty;
 
                 try
                 {
                     // will call DRARIRA API and get the status
                     using (HttpClient client = new HttpClient())
                     {
-                        var requestUri = $"http://localhost:8894/api/DrariraChatBot/{DeliveryUnit}";
+                        var requestUri = $"http://localhost:8894/api/DrariraChatBot/{productionOrderId}";
                         var response = await client.GetAsync(requestUri);
                         if (response.IsSuccessStatusCode)
                         {
                             var result = await response.Content.ReadAsStringAsync();
 
-                            await context.PostAsync($"The production order  {DeliveryUnit} is {result}");
+                            await context.PostAsync($"The production order  {productionOrderId} is {result}");
                         }
                     }
                 }
@@ -205,17 +205,17 @@ namespace StandaloneBot.Dialogs
             }
             else
             {
-                string DeliveryUnit = string.Empty;
+                string productionOrderId = string.Empty;
                 string ResultData = string.Empty;
                 DataAccess dataAccess = new DataAccess();
 
                 if (luisResult.TryFindEntity("DispatchSignal", out EntityRecommendation entity))
                 {
-                    DeliveryUnit = entity.Entity;
+                    productionOrderId = entity.Entity;
 
                     try
                     {
-                        ResultData = dataAccess.GetDispatchFromProductionOrder(DeliveryUnit);
+                        ResultData = dataAccess.GetDispatchFromProductionOrder(productionOrderId);
                     }
                     catch (Exception ex)
                     {
@@ -223,7 +223,7 @@ namespace StandaloneBot.Dialogs
                     }
                 }
 
-                await context.PostAsync($"The production order  {DeliveryUnit} is {ResultData}");
+                await context.PostAsync($"The production order  {productionOrderId} is {ResultData}");
 
             }
             context.Wait(MessageReceived);
