@@ -18,16 +18,16 @@ namespace StandaloneBot.Utilities
         public string GetDeliveryUnitStatus(string deliveryUnit)
         {
             var connectionString = ConfigurationManager.ConnectionStrings["DRARIRAChatBot"].ConnectionString;
-            string sqlStatementDispatch = string.Empty;
+            string sqlStatement = string.Empty;
             DataSet ds = new DataSet();
             string output;
             string readStatus=string.Empty;
             using (SqlConnection conn = new SqlConnection(connectionString))
             {
                 conn.Open();
-                sqlStatementDispatch = sqlStatementDispatch + "select state from [Execution].[DeliveryUnitStatus] where DeliveryUnitId = @DeliveryUnitId";
+                sqlStatement = sqlStatement + "select state from [Execution].[DeliveryUnitStatus] where DeliveryUnitId = @DeliveryUnitId";
                 
-                SqlCommand cmd = new SqlCommand(sqlStatementDispatch, conn);
+                SqlCommand cmd = new SqlCommand(sqlStatement, conn);
                 cmd.CommandType = CommandType.Text;
                 cmd.Parameters.Add(new SqlParameter("@DeliveryUnitId", deliveryUnit));
                 DataTable dt = new DataTable();
@@ -50,7 +50,7 @@ namespace StandaloneBot.Utilities
         public string GetDispatchFromProductionOrder(string productionOrderId)
         {
             var connectionString = ConfigurationManager.ConnectionStrings["DRARIRAChatBot"].ConnectionString;
-            string sqlStatementDispatch = string.Empty;
+            string sqlStatement = string.Empty;
             DataSet ds = new DataSet();
             String dispatchReceived = string.Empty;
             string output;
@@ -58,9 +58,9 @@ namespace StandaloneBot.Utilities
             using (SqlConnection conn = new SqlConnection(connectionString))
             {
                     conn.Open();
-                    sqlStatementDispatch = sqlStatementDispatch + "select DispatchReceived from [Execution].[ProductionOrder] where ProductionOrderId = @productionOrderId";
+                    sqlStatement = sqlStatement + "select DispatchReceived from [Execution].[ProductionOrder] where ProductionOrderId = @productionOrderId";
                 
-                SqlCommand cmd = new SqlCommand(sqlStatementDispatch, conn);
+                SqlCommand cmd = new SqlCommand(sqlStatement, conn);
                 cmd.CommandType = CommandType.Text;
                 cmd.Parameters.Add(new SqlParameter("@productionOrderId", productionOrderId));
                 DataTable dt = new DataTable();
@@ -88,16 +88,16 @@ namespace StandaloneBot.Utilities
         public List<string> GetProductionOrdersForMasterItem(string masterItem)
         {
             var connectionString = ConfigurationManager.ConnectionStrings["DRARIRAChatBot"].ConnectionString;
-            string sqlStatementDispatch = string.Empty;
+            string sqlStatement = string.Empty;
             DataSet ds = new DataSet();
             List<string> productionOrderIds = null;
            
             using (SqlConnection conn = new SqlConnection(connectionString))
             {
                 conn.Open();
-                sqlStatementDispatch = sqlStatementDispatch + "select ProductionOrderId from [Execution].[ProductionOrder] where deliveryunit = @masterItem";
+                sqlStatement = sqlStatement + "select ProductionOrderId from [Execution].[ProductionOrder] where deliveryunit = @masterItem";
                 
-                SqlCommand cmd = new SqlCommand(sqlStatementDispatch, conn);
+                SqlCommand cmd = new SqlCommand(sqlStatement, conn);
                 cmd.CommandType = CommandType.Text;
                 cmd.Parameters.Add(new SqlParameter("@masterItem", masterItem));
                 DataTable dt = new DataTable();
@@ -127,14 +127,14 @@ namespace StandaloneBot.Utilities
         public List<string> GetStationsWithExternalProducer()
         {
             var connectionString = ConfigurationManager.ConnectionStrings["DRARIRAChatBot"].ConnectionString;
-            string sqlStatementDispatch = string.Empty;
+            string sqlStatement = string.Empty;
             DataSet ds = new DataSet();
             List<string> stationNames = null;
 
             using (SqlConnection conn = new SqlConnection(connectionString))
             {
                 conn.Open();
-                sqlStatementDispatch = sqlStatementDispatch + "" +
+                sqlStatement = sqlStatement + "" +
                     " select distinct equipment.Name" +
                     " from [Equipment].[Equipment] equipment " +
                     " join[Equipment].[EquipmentAttribute] eAttribute " +
@@ -143,7 +143,7 @@ namespace StandaloneBot.Utilities
                     " (select Id from [Equipment].[EquipmentTypeAttribute] where EquipmentTypeAttributeId = 'ExternalProducer' " +
                     " and AttributeValue = 'True') and equipment.EquipmentType ='WORKCELL'";
 
-                SqlCommand cmd = new SqlCommand(sqlStatementDispatch, conn);
+                SqlCommand cmd = new SqlCommand(sqlStatement, conn);
                 cmd.CommandType = CommandType.Text;
                 DataTable dt = new DataTable();
                 dt.Load(cmd.ExecuteReader());
